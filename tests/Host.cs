@@ -49,5 +49,9 @@ namespace WeltaTra.Tests
             Doc.Objects.Where(o => o.UserText.TryGetValue("weltatra.kind", out string k) && k == kind).ToArray();
 
         internal static RhinoObject[] Solids(string kind) => Parts(kind).Where(o => o.Kind == "solid").ToArray();
+
+        internal static Guid Id(string kind, int index = 0) => Parts(kind)[index].Id;
+
+        internal static string Params(string kind, int index = 0) => Parts(kind)[index].UserText["weltatra.params"];
     }
 }

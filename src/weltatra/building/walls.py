@@ -73,13 +73,18 @@ def wall_draw():
     new_wall(ask.points("墙路径上的点, 回车结束", 2))
 
 
-def wall_from_grid():
-    axes = {}
-    for obj in ask.picks("选择轴线, 回车结束"):
+def picked(kind, message):
+    """所选对象所属的该种构件, 每个一次, 按选择顺序。"""
+    found = []
+    for obj in ask.picks(message):
         item = element.read(obj)
-        if item and item[1] == "axis":
-            axes[item[0]] = item[2]
-    for p in axes.values():
+        if item and item[1] == kind and item[0] not in [f[0] for f in found]:
+            found.append(item)
+    return found
+
+
+def wall_from_grid():
+    for eid, kind, p in picked("axis", "选择轴线, 回车结束"):
         new_wall([p["start"], p["end"]])
 
 
@@ -93,12 +98,8 @@ def outline(p):
 
 
 def wall_outline():
-    walls = {}
-    for obj in ask.picks("选择墙, 回车结束"):
-        item = element.read(obj)
-        if item and item[1] == "wall":
-            walls[item[0]] = item[2]
-    for p in walls.values():
+    walls = picked("wall", "选择墙, 回车结束")
+    for eid, kind, p in walls:
         rs.AddPolyline(outline(p))
     print("[WeltaTra] 已生成 %d 条墙轮廓线" % len(walls))
 
