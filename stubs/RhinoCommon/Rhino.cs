@@ -58,7 +58,8 @@ namespace Rhino
         public void Clear()
         {
             Objects.Clear();
-            Layers.RemoveRange(1, Layers.Count - 1);
+            Layers.Clear();
+            Layers.Add(new Layer { Name = "Default" });
             Materials.Clear();
             CurrentLayer = "Default";
         }
