@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Rhino.Commands;
 using Xunit;
 
@@ -21,10 +22,19 @@ namespace WeltaTra.Tests
 
             Assert.StartsWith(Host.AppData, CfPlugin.RuntimeRoot);
             Assert.True(File.Exists(Path.Combine(CfPlugin.RuntimeRoot, "weltatra", "boot", "bootstrap.py")));
-            Assert.True(File.Exists(Path.Combine(CfPlugin.RuntimeRoot, ".stamp")));
-            File.WriteAllText(Path.Combine(CfPlugin.RuntimeRoot, "marker"), "x");
+            // A second Initialize with the same stamp keeps the folder; another stamp extracts it anew.
+            string marker = Path.Combine(CfPlugin.RuntimeRoot, "marker"), stamp = Path.Combine(CfPlugin.RuntimeRoot, ".stamp");
+            FieldInfo initialized = typeof(CfPlugin).GetField("s_initialized", BindingFlags.NonPublic | BindingFlags.Static);
+            File.WriteAllText(marker, "x");
+            initialized.SetValue(null, false);
             CfPlugin.Initialize();
-            Assert.True(File.Exists(Path.Combine(CfPlugin.RuntimeRoot, "marker")));
+            Assert.True(File.Exists(marker));
+            File.WriteAllText(stamp, "older build");
+            initialized.SetValue(null, false);
+            CfPlugin.Initialize();
+            Assert.False(File.Exists(marker));
+            Assert.NotEqual("older build", File.ReadAllText(stamp));
+            Assert.Equal(Result.Success, Host.Run("_CFLayerStd"));
         }
     }
 }
