@@ -29,6 +29,7 @@ def show(key, title, fill):
 def column():
     panel = FlowLayoutPanel()
     panel.FlowDirection = FlowDirection.TopDown
+    panel.WrapContents = False
     panel.AutoSize = True
     return panel
 

@@ -8,12 +8,12 @@ from weltatra.boot import bootstrap
 from weltatra.core import config
 from weltatra.ui import forms
 from weltatra.ui.forms import add, handler  # forms 先引用 WinForms 程序集
-from System.Windows.Forms import Button, Clipboard, Label, TextBox, ScrollBars
+from System.Windows.Forms import Button, Clipboard, FlowDirection, Label, ScrollBars, TextBox
 
 DIMENSIONS = [
     ("wall_thickness", "墙厚"), ("wall_height", "墙高"), ("column_width", "柱宽"), ("column_depth", "柱深"),
     ("column_height", "柱高"), ("beam_width", "梁宽"), ("beam_depth", "梁高"), ("beam_top", "梁顶标高"),
-    ("slab_thickness", "板厚"), ("slab_top", "板顶标高"), ("roof_base", "屋顶檐口标高"), ("roof_slope", "屋顶坡度 (度)"),
+    ("slab_thickness", "板厚"), ("slab_top", "板顶标高"), ("roof_base", "屋顶檐口标高"), ("roof_slope", "屋顶坡度"),
     ("railing_height", "栏杆高"), ("railing_width", "栏杆宽"), ("stair_width", "梯宽"), ("stair_height", "梯高"),
     ("stair_riser", "踏步高"), ("curtain_height", "幕墙高"), ("curtain_spacing", "竖梃间距"), ("door_width", "门宽"),
     ("door_height", "门高"), ("window_width", "窗宽"), ("window_height", "窗高"), ("window_sill", "窗台高"),
@@ -35,12 +35,12 @@ def toolbar():
         body = add(panel, forms.column(), "commands")
         for group, entries in _groups():
             add(body, Label(), "group_" + group, group)
-            row = add(body, forms.column(), "row_" + group)
-            row.FlowDirection = 0  # LeftToRight
-            row.MaximumSize = row.MaximumSize.__class__(640, 0)
-            for entry in entries:
-                button = add(row, Button(), entry[0], entry[0])
-                button.Click += handler(lambda name=entry[0]: rs.Command("_" + name))
+            for start in range(0, len(entries), 6):
+                row = add(body, forms.column(), "row_%s_%d" % (group, start))
+                row.FlowDirection = FlowDirection.LeftToRight
+                for entry in entries[start:start + 6]:
+                    button = add(row, Button(), entry[0], entry[0])
+                    button.Click += handler(lambda name=entry[0]: rs.Command("_" + name))
 
         def apply(collapsed):
             body.Visible = not collapsed
@@ -59,8 +59,12 @@ def settings():
     def fill(form, panel):
         boxes = []
         for key, label in DIMENSIONS:
-            add(panel, Label(), "label_" + key, label + " (mm)" if key != "roof_slope" else label)
-            boxes.append((key, label, add(panel, TextBox(), key, "%g" % config.get(key))))
+            row = add(panel, forms.column(), "row_" + key)
+            row.FlowDirection = FlowDirection.LeftToRight
+            caption = add(row, Label(), "label_" + key, label + (" (度)" if key == "roof_slope" else " (mm)"))
+            caption.AutoSize = False
+            caption.Width = 130
+            boxes.append((key, label, add(row, TextBox(), key, "%g" % config.get(key))))
         status = add(panel, Label(), "status")
 
         def save():
@@ -111,6 +115,7 @@ def help():
             lines += ["[%s]" % group] + ["  %-18s %s" % (e[0], e[4]) for e in entries] + [""]
         text = add(panel, TextBox(), "text", "\r\n".join(lines))
         text.Multiline = text.ReadOnly = True
+        text.TabStop = False
         text.ScrollBars = ScrollBars.Vertical
         text.AutoSize = False
         text.Width, text.Height = 480, 480
