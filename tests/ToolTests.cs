@@ -35,18 +35,21 @@ namespace WeltaTra.Tests
         }
 
         [Fact]
-        public void MoveArrayCopiesElementsUnderNewIdsAndPlainObjects()
+        public void MoveArrayCopiesElementsUnderNewIdsWithTheirDoorsAndPlainObjects()
         {
             Run("_CFWallDraw 0,0 1000,0 _Enter");
+            Run($"_CFDoorDraw {Id("wall")} 500,0", keep: true);
             Run($"_CFWallOutline {Id("wall")} _Enter", keep: true);
             var outline = Doc.Objects.Single(o => o.Kind == "polyline");
-            Assert.Equal(Result.Success, Run($"_CFMoveArray {Id("wall")} {outline.Id} _Enter 0,0 0,1000 2", keep: true));
+            Assert.Equal(Result.Success, Run($"_CFMoveArray {Id("wall")} {Id("door")} {outline.Id} _Enter 0,0 0,1000 2", keep: true));
             Assert.Equal(3, Parts("wall").Select(o => o.UserText["weltatra.id"]).Distinct().Count());
-            Assert.Equal(new[] { 100.0, 1100, 2100 }, Solids("wall").Select(s => s.Points[0].Y));
+            Assert.Equal(new[] { 25.0, 1025, 2025 }, Solids("door").Select(s => s.Points[0].Y));
             Assert.Equal(3, Doc.Objects.Count(o => o.Kind == "polyline"));
 
-            Run($"_CFWallEdit {Solids("wall")[2].Id} 400 _Enter", keep: true);
-            Assert.Equal(new[] { 100.0, 1100, 2200 }, Solids("wall").Select(s => s.Points[0].Y).OrderBy(y => y));
+            Run($"_CFWallEdit {Solids("wall").Last().Id} 400 _Enter", keep: true);
+            Assert.Equal(new[] { 100.0, 1100, 2200 }, Solids("wall").Select(s => s.Points[0].Y).Distinct().OrderBy(y => y));
+            Run($"_CFDoorEdit {Solids("door").Last().Id} 600 _Enter", keep: true);
+            Assert.Equal(new[] { 900.0, 900, 600 }, Solids("door").Select(s => s.Points[1].X - s.Points[0].X));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 # -*- coding: utf-8 -*-
 """工具: CFPaint, CFLayerMatch, CFRefLine, CFMoveArray, CFEdgeEdit, CFRepair, CFPurge。"""
+import System
 import rhinoscriptsyntax as rs
 
 from weltatra.core import ask, config, element, geom
@@ -49,6 +50,21 @@ def _moved(value, vector):
     return value
 
 
+def _copy(item, vector):
+    """构件移动 vector 后的副本, 新 id; 墙上的门窗随墙复制。"""
+    eid, kind, p = item
+    p = _moved(p, vector)
+    links = []
+    for o in p.get("openings", []):
+        door = o.get("id") and element.find(o["id"])
+        if door:
+            o["id"] = str(System.Guid.NewGuid())
+            links.append((door, o["id"]))
+    wall = element.build(kind, p)
+    for door, did in links:
+        element.build(door[1], dict(door[2], wall=wall), did)
+
+
 def move_array():
     objs = ask.picks("选择要阵列的对象, 回车结束")
     base = ask.point("基点")
@@ -57,10 +73,12 @@ def move_array():
     done = set()
     for obj in objs:
         item = element.read(obj)
+        if item and (item[0] in done or item[1] in ("door", "window")):
+            continue  # 门窗随其墙复制
         for i in range(1, count + 1):
-            if item and item[0] not in done:
-                element.build(item[1], _moved(item[2], geom.mul(vector, i)))
-            elif not item:
+            if item:
+                _copy(item, geom.mul(vector, i))
+            else:
                 rs.CopyObject(obj, geom.mul(vector, i))
         if item:
             done.add(item[0])
