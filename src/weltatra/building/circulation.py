@@ -16,7 +16,8 @@ def railing_shapes(p):
 
 def railing_draw():
     path = ask.points("栏杆路径上的点, 回车结束", 2)
-    element.draw("railing", {"path": path, "width": config.get("railing_width"), "height": config.get("railing_height")})
+    cfg = config.load()
+    element.draw("railing", {"path": path, "width": cfg["railing_width"], "height": cfg["railing_height"]})
 
 
 def railing_edit():
@@ -37,8 +38,9 @@ def stair_shapes(p):
 def stair_draw():
     a = ask.point("梯段起点")
     b = ask.point("梯段终点")
-    element.draw("stair", {"start": a, "end": b, "width": config.get("stair_width"),
-                           "height": config.get("stair_height"), "riser": config.get("stair_riser")})
+    cfg = config.load()
+    element.draw("stair", {"start": a, "end": b, "width": cfg["stair_width"],
+                           "height": cfg["stair_height"], "riser": cfg["stair_riser"]})
 
 
 def stair_edit():
@@ -63,8 +65,8 @@ def curtain_shapes(p):
 def curtain_draw():
     a = ask.point("幕墙起点")
     b = ask.point("幕墙终点")
-    element.draw("curtain", {"start": a, "end": b, "height": config.get("curtain_height"),
-                             "spacing": config.get("curtain_spacing")})
+    cfg = config.load()
+    element.draw("curtain", {"start": a, "end": b, "height": cfg["curtain_height"], "spacing": cfg["curtain_spacing"]})
 
 
 def curtain_edit():

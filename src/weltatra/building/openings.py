@@ -47,12 +47,14 @@ def place(kind, eid, wall, at, width, height, sill):
 
 def door_draw():
     eid, wall, at = walls.pick_place()
-    place("door", eid, wall, at, config.get("door_width"), config.get("door_height"), 0.0)
+    cfg = config.load()
+    place("door", eid, wall, at, cfg["door_width"], cfg["door_height"], 0.0)
 
 
 def window_draw():
     eid, wall, at = walls.pick_place()
-    place("window", eid, wall, at, config.get("window_width"), config.get("window_height"), config.get("window_sill"))
+    cfg = config.load()
+    place("window", eid, wall, at, cfg["window_width"], cfg["window_height"], cfg["window_sill"])
 
 
 def _edit(kind, fields):
@@ -94,7 +96,8 @@ def precision_window():
     start = ask.number("窗边距墙起点的距离", 0.0)
     if not 0 <= start <= total:
         raise ask.Cancel("距离超出墙长 %g" % total)
-    width = ask.number("窗宽", config.get("window_width"))
-    height = ask.number("窗高", config.get("window_height"))
-    sill = ask.number("窗台高", config.get("window_sill"))
+    cfg = config.load()
+    width = ask.number("窗宽", cfg["window_width"])
+    height = ask.number("窗高", cfg["window_height"])
+    sill = ask.number("窗台高", cfg["window_sill"])
     place("window", eid, wall, start + width / 2.0, width, height, sill)

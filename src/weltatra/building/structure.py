@@ -19,9 +19,10 @@ def column_shapes(p):
 
 
 def column_draw():
+    cfg = config.load()
     for c in ask.points("柱中心点, 回车结束", 1):
-        element.draw("column", {"center": c, "width": config.get("column_width"),
-                                "depth": config.get("column_depth"), "height": config.get("column_height")})
+        element.draw("column", {"center": c, "width": cfg["column_width"],
+                                "depth": cfg["column_depth"], "height": cfg["column_height"]})
 
 
 def column_edit():
@@ -37,8 +38,9 @@ def beam_shapes(p):
 def beam_draw():
     a = ask.point("梁起点")
     b = ask.point("梁终点")
-    element.draw("beam", {"start": a, "end": b, "width": config.get("beam_width"),
-                          "depth": config.get("beam_depth"), "top": config.get("beam_top")})
+    cfg = config.load()
+    element.draw("beam", {"start": a, "end": b, "width": cfg["beam_width"],
+                          "depth": cfg["beam_depth"], "top": cfg["beam_top"]})
 
 
 def beam_edit():
@@ -52,7 +54,8 @@ def slab_shapes(p):
 
 def slab_draw():
     outline = ask.points("楼板轮廓点, 回车结束", 3)
-    element.draw("slab", {"outline": outline, "thickness": config.get("slab_thickness"), "top": config.get("slab_top")})
+    cfg = config.load()
+    element.draw("slab", {"outline": outline, "thickness": cfg["slab_thickness"], "top": cfg["slab_top"]})
 
 
 def slab_edit():
@@ -74,7 +77,8 @@ def roof_shapes(p):
 def roof_draw():
     a = ask.point("屋顶一角")
     b = ask.point("对角")
-    element.draw("roof", {"corner1": a, "corner2": b, "slope": config.get("roof_slope"), "base": config.get("roof_base")})
+    cfg = config.load()
+    element.draw("roof", {"corner1": a, "corner2": b, "slope": cfg["roof_slope"], "base": cfg["roof_base"]})
 
 
 def roof_edit():

@@ -65,8 +65,9 @@ def wall_shapes(p):
 
 
 def new_wall(path):
-    return element.draw("wall", {"path": path, "thickness": config.get("wall_thickness"),
-                                 "height": config.get("wall_height"), "openings": []})
+    cfg = config.load()
+    return element.draw("wall", {"path": path, "thickness": cfg["wall_thickness"],
+                                 "height": cfg["wall_height"], "openings": []})
 
 
 def wall_draw():
@@ -117,8 +118,9 @@ def pick_place():
 
 def opening_draw():
     eid, p, at = pick_place()
-    set_opening(eid, p, {"at": at, "width": config.get("opening_width"),
-                         "height": config.get("opening_height"), "sill": config.get("opening_sill")})
+    cfg = config.load()
+    set_opening(eid, p, {"at": at, "width": cfg["opening_width"],
+                         "height": cfg["opening_height"], "sill": cfg["opening_sill"]})
     print("[WeltaTra] 已在墙上开洞")
 
 

@@ -45,7 +45,12 @@ def get(key):
 
 
 def set(key, value):
+    update({key: value})
+
+
+def update(values):
+    """一次写入多个键。"""
     data = load()
-    data[key] = value
+    data.update(values)
     Directory.CreateDirectory(Path.GetDirectoryName(_path()))
     File.WriteAllText(_path(), json.dumps(data))

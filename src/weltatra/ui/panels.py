@@ -47,8 +47,9 @@ def toolbar():
             toggle.Text = "展开 WeltaTra" if collapsed else "折叠"
 
         def flip():
-            config.set("panel_collapsed", body.Visible)
-            apply(config.get("panel_collapsed"))
+            collapsed = body.Visible
+            config.set("panel_collapsed", collapsed)
+            apply(collapsed)
 
         toggle.Click += handler(flip)
         apply(config.get("panel_collapsed"))
@@ -57,14 +58,14 @@ def toolbar():
 
 def settings():
     def fill(form, panel):
-        boxes = []
+        boxes, cfg = [], config.load()
         for key, label in DIMENSIONS:
             row = add(panel, forms.column(), "row_" + key)
             row.FlowDirection = FlowDirection.LeftToRight
             caption = add(row, Label(), "label_" + key, label + (" (度)" if key == "roof_slope" else " (mm)"))
             caption.AutoSize = False
             caption.Width = 130
-            boxes.append((key, label, add(row, TextBox(), key, "%g" % config.get(key))))
+            boxes.append((key, label, add(row, TextBox(), key, "%g" % cfg[key])))
         status = add(panel, Label(), "status")
 
         def save():
@@ -76,8 +77,7 @@ def settings():
                     status.Text = "%s 不是数字: %s, 未保存" % (label, box.Text)
                     print("[WeltaTra] " + status.Text)
                     return
-            for key, value in values:
-                config.set(key, value)
+            config.update(dict(values))
             print("[WeltaTra] 设置已保存")
             form.Close()
         add(panel, Button(), "ok", "确定").Click += handler(save)
