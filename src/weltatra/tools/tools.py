@@ -60,9 +60,9 @@ def _copy(item, vector):
         if door:
             o["id"] = str(System.Guid.NewGuid())
             links.append((door, o["id"]))
-    wall = element.build(kind, p)
+    copy = element.build(kind, p)
     for door, did in links:
-        element.build(door[1], dict(door[2], wall=wall), did)
+        element.build(door[1], dict(door[2], wall=copy), did)
 
 
 def move_array():
