@@ -303,12 +303,12 @@ namespace WeltaTra
               "bootstrap.run(\"" + EscapePythonString(name) + "\")\n";
 
             // 引导脚本通过 AppDomain.SetData(key, val) 返回整数结果码。
-            AppDomain.CurrentDomain.SetData(s_resultKey, null);
+            AppDomain.CurrentDomain.SetData(ResultKey, null);
             // The slot was cleared just before this call, so a value left by an earlier command
             // cannot be read as this one's result.
             int pyExit = ExecPython(code);
-            object raw = AppDomain.CurrentDomain.GetData(s_resultKey);
-            AppDomain.CurrentDomain.SetData(s_resultKey, null);
+            object raw = AppDomain.CurrentDomain.GetData(ResultKey);
+            AppDomain.CurrentDomain.SetData(ResultKey, null);
 
             // Only a boxed int from the script counts. Otherwise the engine result decides: 0
             // means success and anything else means 1. For example, a script that sets 2 gives
@@ -332,7 +332,7 @@ namespace WeltaTra
                 .Replace("\n", "\\n");
         }
 
-        private const string s_resultKey = "weltatra.result";
+        private const string ResultKey = "weltatra.result";
 
         /// <summary>
         /// 通过 Rhino 內建 PythonScript 执行 Python；不可用时回退到 IronPython 运行时。
@@ -368,12 +368,12 @@ namespace WeltaTra
                             }
                         }
                         catch { }
-                        MethodInfo exec1 = ps.GetType().GetMethod("ExecuteScript", new Type[] { typeof(string) });
-                        if (exec1 != null)
+                        MethodInfo executeScript = ps.GetType().GetMethod("ExecuteScript", new Type[] { typeof(string) });
+                        if (executeScript != null)
                         {
                             // Only a bool false counts as failure and returns -1 without trying
                             // IronPython. Any other return value counts as success.
-                            object rv = exec1.Invoke(ps, new object[] { code });
+                            object rv = executeScript.Invoke(ps, new object[] { code });
                             // ExecuteScript 返回 false 表示执行失败(异常已在宿主端输出)。
                             if (rv is bool && !(bool)rv)
                             {
