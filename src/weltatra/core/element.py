@@ -76,9 +76,11 @@ def elements():
 
 
 def find(eid):
-    for item in elements():
-        if item[0] == eid:
-            return item
+    for obj in parts(eid):
+        try:
+            return read(obj)
+        except ValueError:
+            continue
     return None
 
 
