@@ -78,9 +78,9 @@ def info():
     eid, kind, p = item
     print("[WeltaTra] %s (%s) id %s" % (layers.name(kind), kind, eid))
     print("[WeltaTra] 参数: " + json.dumps(p))
-    figures = []
-    if length_of(p) is not None:
-        figures.append("长度 %s m" % fmt(length_of(p) / 1000.0))
+    figures, length = [], length_of(p)
+    if length is not None:
+        figures.append("长度 %s m" % fmt(length / 1000.0))
     if kind in AREAL:
         figures.append("面积 %s m²" % fmt(geom.area(p["outline"]) / 1e6))
     volume = geom.volume(element.BUILDERS[kind](p))
